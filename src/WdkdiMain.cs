@@ -1,0 +1,284 @@
+using System;
+using System.Text;
+using System.Windows.Forms;
+using Microsoft.Win32;
+
+namespace Wdkdi
+{
+	/// <summary>
+	/// Entry point for the setup tool: parses command-line switches and either runs the requested
+	/// driver steps or opens the setup window.
+	/// </summary>
+	internal static class WdkdiMain
+	{
+		/// <summary>
+		/// Leading spaces plus each argument; passed to Log.Open so every log records how the tool
+		/// was invoked.
+		/// </summary>
+		internal static string cmdLine = string.Empty;
+
+
+
+		[STAThread]
+		public static int Main(string[] args)
+		{
+			int result = 0;
+			StringBuilder stringBuilder = new StringBuilder(64);
+			stringBuilder.Append("   ");
+			string[] array = args;
+			foreach (string value in array)
+			{
+				stringBuilder.Append(" " + value);
+			}
+			cmdLine = stringBuilder.ToString();
+			stringBuilder = null;
+			bool flag = true;
+			if (args.Length != 0)
+			{
+				// A false result from CheckArgs, or no arguments at all, means the window is shown
+				// instead of running steps.
+				flag = !CheckArgs(args);
+				// Uninstall with bad arguments only logs and exits with code 0, so it never pops
+				// up a window during removal.
+				if (flag && (Options.DivxFunction == 'u'))
+				{
+					Log.Open(cmdLine);
+					Log.Write(">>> -m u and missing arguments");
+					Log.Close();
+					Environment.Exit(0);
+				}
+			}
+			if (flag)
+			{
+				Application.EnableVisualStyles();
+				Application.SetCompatibleTextRenderingDefault(false);
+				Application.Run(new InstallerGui());
+				return result;
+			}
+			// Steps run in fixed order: driver install, device removal, then hardware rescan.
+			// Results are OR-ed, so any nonzero bit marks a failure.
+			if (((Options.OrderEnum.DIFxInst) & Options.Order) != 0)
+			{
+				result = DIFxInst.DoInstall(false);
+			}
+			if (((Options.OrderEnum.DeviceRemove) & Options.Order) != 0)
+			{
+				result |= DeviceRemove.DoRemove(false, Options.RemoveVendor, Options.Vid);
+			}
+			if ((Options.Order & Options.OrderEnum.PnPScan) != 0)
+			{
+				result |= DeviceReenumerate.ScanForHardwareChanges();
+			}
+
+			return result;
+		}
+
+
+
+		private static bool CheckArgs(string[] args)
+		{
+			int num = 0;
+			XGetoptCS.XGetopt xGetopt = new XGetoptCS.XGetopt();
+			char c;
+			// The option string lists d, m, o, V and v as taking a value; any unlisted letter
+			// falls through to the error count.
+			while ((c = xGetopt.Getopt(args.Length, args, "Dad:efm:o:prsuV:v:")) != 0)
+			{
+				char c2 = c;
+				if (c2 ==  'a')
+				{
+					Options.LogAppend = true;
+					continue;
+				}
+				if (c2 == 'd')
+				{
+					Options.DriverPath = xGetopt.Optarg;
+					continue;
+				}
+				switch (c2)
+				{
+				case 'e':
+					Options.DivxFlags |= 32u;
+					continue;
+				case 'f':
+					Options.DivxFlags |= 4u;
+					continue;
+				case 'm':
+				{
+					Options.Order |= Options.OrderEnum.DIFxInst;
+					if (string.Compare(xGetopt.Optarg, "i", StringComparison.OrdinalIgnoreCase) == 0)
+					{
+						Options.DivxFunction = 'i';
+						continue;
+					}
+					if (string.Compare(xGetopt.Optarg, "p", StringComparison.OrdinalIgnoreCase) == 0)
+					{
+						Options.DivxFunction = 'p';
+						continue;
+					}
+					if (string.Compare(xGetopt.Optarg, "d", StringComparison.OrdinalIgnoreCase) == 0)
+					{
+						Options.DivxFunction = 'd';
+						continue;
+					}
+					if (string.Compare(xGetopt.Optarg, "u", StringComparison.OrdinalIgnoreCase) == 0)
+					{
+						if (string.IsNullOrEmpty(Options.DriverPath))
+						{
+							// Only fills the path when -d came earlier on the line; a later -d
+							// still overrides it.
+							Options.DriverPath = GetOldDriverDirectory();
+						}
+						Options.DivxFunction = 'u';
+						continue;
+					}
+					num++;
+					continue;
+				}
+				case 'o':
+					Options.LogPath = xGetopt.Optarg;
+					continue;
+				case 'p':
+					Options.DivxFlags |= 8u;
+					continue;
+				case 'r':
+					Options.DivxFlags |= 1u;
+					continue;
+				case 's':
+					Options.DivxFlags |= 2u;
+					continue;
+				case 'u':
+					Options.DivxFlags |= 16u;
+					continue;
+				case 'V':
+					switch (xGetopt.Optarg.ToUpper())
+					{
+					case "H":
+						Options.RemoveVendor |= Options.RemoveEnum.Huawei;
+						break;
+					case "Z":
+						Options.RemoveVendor |= Options.RemoveEnum.ZTE;
+						break;
+					case "O":
+						Options.RemoveVendor |= Options.RemoveEnum.Option;
+						break;
+					case "N":
+						Options.RemoveVendor |= Options.RemoveEnum.Novatel;
+						break;
+					case "R":
+						Options.RemoveVendor|=Options.RemoveEnum.Rndis;
+						break;
+					case "RH":
+						Options.RemoveVendor|=Options.RemoveEnum.RndisHuawei;
+						break;
+					case "RZ":
+						Options.RemoveVendor|=Options.RemoveEnum.RndisZte;
+						break;
+					case "A":
+						Options.RemoveVendor = Options.RemoveEnum.All;
+						break;
+					default:
+						num++;
+						break;
+					}
+					// Set even for an unknown vendor letter, which has already raised the error
+					// count.
+					Options.Order |= Options.OrderEnum.DeviceRemove;
+					continue;
+				case 'v':
+					Options.RemoveVendor = Options.RemoveEnum.UseVid;
+					Options.Vid = xGetopt.Optarg;
+					Options.Order |= Options.OrderEnum.DeviceRemove;
+					continue;
+				case 'D':
+					continue;
+				}
+				num++;
+			}
+			// A leftover option argument after parsing is counted as an error.
+			if (!string.IsNullOrEmpty(xGetopt.Optarg))
+			{
+				num++;
+			}
+			if ((Options.Order & Options.OrderEnum.DIFxInst) != 0)
+			{
+				if (Options.DivxFunction == 'u')
+				{
+					if (string.IsNullOrEmpty(Options.DriverPath))
+					{
+						// Uninstall with no driver folder found drops the install step instead of
+						// failing, so device removal can still run.
+						Options.Order &= ~Options.OrderEnum.DIFxInst;
+					}
+				}
+				else if (string.IsNullOrEmpty(Options.DriverPath))
+				{
+					num++;
+				}
+			}
+			if ((Options.Order & Options.OrderEnum.DeviceRemove) != 0)
+			{
+				if (string.IsNullOrEmpty(Options.Vid) && Options.RemoveVendor == Options.RemoveEnum.None)
+				{
+					num++;
+				}
+				// A vendor ID shorter than 8 characters is rejected.
+				if (Options.Vid != null && Options.Vid.Length < 8)
+				{
+					num++;
+				}
+			}
+			// Fails when no step was selected or any error was counted, e.g. -m x alone gives num
+			// 1.
+			if (Options.Order == Options.OrderEnum.None || num != 0)
+			{
+				return false;
+			}
+			// Uninstall skips the hardware rescan.
+			if (Options.DivxFunction != 'u')
+			{
+				Options.Order |= Options.OrderEnum.PnPScan;
+			}
+			return true;
+		}
+
+		/// <summary>
+		/// Returns the first non-empty DriverDirectory from the four keys in order, or an empty
+		/// string; read failures are logged and the next key is tried.
+		/// </summary>
+		private static string GetOldDriverDirectory()
+		{
+			string[] array = new string[4] { "HKEY_LOCAL_MACHINE\\SOFTWARE\\Wow6432Node\\Galrotro\\VMB", "HKEY_LOCAL_MACHINE\\SOFTWARE\\Galrotro\\VMB", "HKEY_LOCAL_MACHINE\\SOFTWARE\\Wow6432Node\\Galrotro\\VMC", "HKEY_LOCAL_MACHINE\\SOFTWARE\\Galrotro\\VMC" };
+			string[] array2 = array;
+			Log.Open(cmdLine);
+			try
+			{
+				string[] array3 = array2;
+				foreach (string text in array3)
+				{
+					try
+					{
+						Log.Write("- " + text + ", DriverDirectory");
+						string text2 = (string)Registry.GetValue(text, "DriverDirectory", string.Empty);
+						if (!string.IsNullOrEmpty(text2))
+						{
+							Log.Write("  = " + text2);
+							return text2;
+						}
+					}
+					catch (Exception ex2)
+					{
+						Exception ex = ex2;
+						Log.Write(ex.ToString());
+					}
+				}
+			}
+			finally
+			{
+				Log.Close();
+			}
+			return string.Empty;
+		}
+
+	}
+}
