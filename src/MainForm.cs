@@ -126,13 +126,15 @@ namespace Wdkdi {
 			this.optAppend.Checked = Options.LogAppend;
 			
 			// Checking a radio button raises its CheckedChanged handler, which calls SetOption.
-			// The handler only runs if the checked state actually changes.
+			// The handler only runs if the checked state actually changes, so Preinstall, checked
+			// from the start, gets its options set below.
 			switch (Options.DivxFunction) {
 				case 'i':
 					this.actInstall.Checked = true;
 					break;
 				case 'p':
 					this.actPreinstall.Checked = true;
+					SetOption();
 					break;
 				case 'd':
 					this.actUninstall.Checked = true;
@@ -168,6 +170,11 @@ namespace Wdkdi {
 		private void guiLogfilePath_TextChanged(object sender, System.EventArgs e)
 		{
 			Options.LogPath = this.guiLogfilePath.Text;
+		}
+
+		private void optAppend_CheckedChanged(object sender, System.EventArgs e)
+		{
+			Options.LogAppend = this.optAppend.Checked;
 		}
 
 		private void selectLogfile_Click(object sender, System.EventArgs e)
@@ -714,6 +721,7 @@ namespace Wdkdi {
 			this.optAppend.TabIndex = 11;
 			this.optAppend.Text = "Append log data";
 			this.optAppend.UseVisualStyleBackColor = true;
+			this.optAppend.CheckedChanged += new System.EventHandler(this.optAppend_CheckedChanged);
 			// 
 			// label2
 			// 

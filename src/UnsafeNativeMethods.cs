@@ -126,6 +126,8 @@ namespace Wdkdi
         [DllImport("user32.dll")]
         internal static extern bool ShowWindow(IntPtr hWnd, int nCmdShow);
 
+        internal const int SW_HIDE = 0;
+
         /// <summary>
         ///     Loads the specified module into the address space of the calling process. 
         ///     The specified module may cause other modules to be loaded.

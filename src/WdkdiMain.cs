@@ -52,7 +52,7 @@ namespace Wdkdi
 			{
 				Application.EnableVisualStyles();
 				Application.SetCompatibleTextRenderingDefault(false);
-				Application.Run(new InstallerGui());
+				Application.Run(new MainForm());
 				return result;
 			}
 			// Steps run in fixed order: driver install, device removal, then hardware rescan.
