@@ -26,25 +26,25 @@ namespace Wdkdi
       Log.Open(WdkdiMain.cmdLine);
       //--------------------------------------
 
-      object[,] vendors = {
-        { Options.RemoveEnum.Huawei, "VID_12D1", false }, { Options.RemoveEnum.ZTE, "VID_19D2", false },
-        { Options.RemoveEnum.Option, "VID_0AF0", false }, { Options.RemoveEnum.Novatel, "VID_1410", false },
-        { Options.RemoveEnum.UseVid, vid, false }, { Options.RemoveEnum.Rndis, String.Empty, true },
-        { Options.RemoveEnum.RndisHuawei, "VID_12D1", true }, { Options.RemoveEnum.RndisZte, "VID_19D2", true } };
+      // The vendors in the order they are removed; the last three are RNDIS devices only.
+      Options.RemoveEnum[] flags = { Options.RemoveEnum.Huawei, Options.RemoveEnum.ZTE,
+        Options.RemoveEnum.Option, Options.RemoveEnum.Novatel, Options.RemoveEnum.UseVid,
+        Options.RemoveEnum.Rndis, Options.RemoveEnum.RndisHuawei, Options.RemoveEnum.RndisZte };
+      string[] ids = { "VID_12D1", "VID_19D2", "VID_0AF0", "VID_1410", vid, String.Empty, "VID_12D1", "VID_19D2" };
 
-      for (int v = 0; v < vendors.GetLength(0); v++)
+      for (int v = 0; v < flags.Length; v++)
       {
-        if ((vendor & (Options.RemoveEnum)vendors[v, 0]) == 0)
+        if ((vendor & flags[v]) == 0)
           continue;
-        string id = (string)vendors[v, 1];
-        bool rndis = (bool)vendors[v, 2];
-        Log.Write("Remove {0} device entries {1}", vendors[v, 0], id);
+        string id = ids[v];
+        bool rndis = v >= 5;
+        Log.Write("Remove {0} device entries {1}", flags[v], id);
         GalvorioFix.RemoveDevices((hw, compat) =>
           {
-            string ids = String.Join(";", hw) + ";" + String.Join(";", compat);
-            return ids.IndexOf(id, StringComparison.OrdinalIgnoreCase) >= 0 && (!rndis
-              || ids.IndexOf("RNDIS", StringComparison.OrdinalIgnoreCase) >= 0
-              || ids.IndexOf(RNDIS, StringComparison.OrdinalIgnoreCase) >= 0);
+            string all = String.Join(";", hw) + ";" + String.Join(";", compat);
+            return all.IndexOf(id, StringComparison.OrdinalIgnoreCase) >= 0 && (!rndis
+              || all.IndexOf("RNDIS", StringComparison.OrdinalIgnoreCase) >= 0
+              || all.IndexOf(RNDIS, StringComparison.OrdinalIgnoreCase) >= 0);
           }, ref ret, ref entries, ref rebootCount);
         if (!rndis)
           Utils.RegDelSubKey("SYSTEM\\CurrentControlSet\\Control\\usbflags", id.Substring(4),
