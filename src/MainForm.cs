@@ -196,7 +196,8 @@ namespace Wdkdi {
 				Options.LogPath = ofd.FileName;
 				this.guiLogfilePath.Text = Options.LogPath;
 			} else {
-				Options.LogPath = string.Empty;
+				// Cancel keeps the log file the path box shows.
+				Options.LogPath = this.guiLogfilePath.Text;
 			}
 			ofd.Dispose();
 		}

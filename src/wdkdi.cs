@@ -214,10 +214,11 @@ namespace Wdkdi
             // install inf driver packages
             bool problemDetected = true;
 
-            // install in own process, except for a child process (-C) with more than one inf file
+            // install in own process, except for a child process (-C) with more than one inf file;
+            // a child process with one inf file starts no further child for it
             if (!delKey || infList.Count == 1)
                 problemDetected = InstallInfArray(infList, instOption, ref instResult);
-            if (problemDetected == true && infList.Count != 0)
+            if (problemDetected == true && infList.Count != 0 && (!delKey || infList.Count > 1))
                 InstallViaChildProcess(infList, instOption, instResult);
 
             // ----
@@ -391,7 +392,7 @@ namespace Wdkdi
             {
                 System.IO.FileInfo fi = new System.IO.FileInfo(driverPath);
 
-                if (fi.Exists && fi.Extension == ".inf")
+                if (fi.Exists && String.Equals(fi.Extension, ".inf", StringComparison.OrdinalIgnoreCase))
                 {
                     infList.Add(driverPath);
                     return;
@@ -559,6 +560,9 @@ namespace Wdkdi
             p.StartInfo.RedirectStandardOutput  = true;
 
             p.StartInfo.FileName = curModule.FileName;
+
+            // an inf file whose install threw in this process was counted there already
+            infStat.infCount -= infStat.exceptionCount;
 
             foreach (string infPath in infList)
             {

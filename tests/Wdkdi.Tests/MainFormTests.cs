@@ -86,6 +86,11 @@ namespace Wdkdi.Tests
 			Set("optAppend", true);
 			Click("tabDif", "butOk");
 			Assert.Equal(2, Count(host.Log, "Stats"));
+
+			// The file chooser, cancelled, keeps the log file.
+			Click("tabLog", "selectLogfile");
+			Click("tabDif", "butOk");
+			Assert.Equal(3, Count(host.Log, "Stats"));
 		}
 
 		[Fact]

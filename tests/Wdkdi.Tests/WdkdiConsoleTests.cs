@@ -33,6 +33,11 @@ namespace Wdkdi.Tests
 				Assert.Contains("DriverPackageUninstall (" + a + ", 20)", output);
 				Assert.Contains("ERROR_DRIVER_PACKAGE_NOT_IN_STORE", output);
 				Assert.Contains("Error:                1", output);
+
+				// An INF file named in capitals is taken as the file it is.
+				string b = host.Inf("B.INF", "USB\\VID_12D1&PID_1001");
+				host.Run("WdkdiConsole.exe", out output, "-m", "u", "-D", "-d", b);
+				Assert.Contains("DriverPackageUninstall (" + b + ", 0)", output);
 			}
 		}
 
