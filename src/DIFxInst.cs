@@ -283,8 +283,8 @@ namespace Wdkdi
       if (wildUsbenumpath != null)
       {
         // Install and preinstall both remove and then recreate the parent. Uninstall only removes
-        // it, and only when flag bit 0x20 is set in DivxFlags.
-        if (Options.DivxFunction == 'i' || Options.DivxFunction == 'p')
+        // it, and only when flag bit 0x20 is set in DifxFlags.
+        if (Options.DifxFunction == 'i' || Options.DifxFunction == 'p')
         {
           start = DateTime.Now;
           Log.Write("");
@@ -316,8 +316,8 @@ namespace Wdkdi
           if (boolneedReboot)
             infStat.rebootCount++;
         }
-        else if ((Options.DivxFunction == 'u' || Options.DivxFunction == 'd')
-          && (Options.DivxFlags & 0x00000020) != 0)
+        else if ((Options.DifxFunction == 'u' || Options.DifxFunction == 'd')
+          && (Options.DifxFlags & 0x00000020) != 0)
         {
           start = DateTime.Now;
           Log.Write("");
@@ -377,12 +377,12 @@ namespace Wdkdi
         {
           UInt32 installResult = 0;
 
-          // An unknown DivxFunction letter calls nothing and does not change the stats, but the
+          // An unknown DifxFunction letter calls nothing and does not change the stats, but the
           // INF is still removed and counted in infCount.
-          if (Options.DivxFunction == 'i')
+          if (Options.DifxFunction == 'i')
           {  // install INF
-            Log.Write("DriverPackageInstall ({0}, 0x{1})", inf, Options.DivxFlags.ToString("X"));
-            installResult = difxDpInstall(inf, Options.DivxFlags, IntPtr.Zero, out needReboot);
+            Log.Write("DriverPackageInstall ({0}, 0x{1})", inf, Options.DifxFlags.ToString("X"));
+            installResult = difxDpInstall(inf, Options.DifxFlags, IntPtr.Zero, out needReboot);
             TimeSpan duration = DateTime.Now.Subtract(start);
             Log.Write("    DriverPackageInstall returns 0x{0}, NeedReboot={1}, Duration={2}",
               installResult.ToString("X"), needReboot, duration);
@@ -390,20 +390,20 @@ namespace Wdkdi
               infStat.rebootCount += 1;
             PrintResult(installResult, infStat);
           }
-          else if (Options.DivxFunction == 'p')
+          else if (Options.DifxFunction == 'p')
           { // preinstall INF only
-            Log.Write("DriverPackagePreinstall ({0}, 0x{1})", inf, Options.DivxFlags.ToString("X"));
+            Log.Write("DriverPackagePreinstall ({0}, 0x{1})", inf, Options.DifxFlags.ToString("X"));
             // Preinstall has no reboot output, so it never adds to rebootCount.
-            installResult = difxDpPreinstall(inf, Options.DivxFlags);
+            installResult = difxDpPreinstall(inf, Options.DifxFlags);
             TimeSpan duration = DateTime.Now.Subtract(start);
             Log.Write("    DriverPackagePreinstall returns 0x{0}, Duration={1}",
               installResult.ToString("X"), duration);
             PrintResult(installResult, infStat);
           }
-          else if (Options.DivxFunction == 'd' || Options.DivxFunction == 'u')
+          else if (Options.DifxFunction == 'd' || Options.DifxFunction == 'u')
           { // remove (uninstall) INF
-            Log.Write("DriverPackageUninstall ({0}, 0x{1})", inf, Options.DivxFlags.ToString("X"));
-            installResult = difxDpUnnstall(inf, Options.DivxFlags, IntPtr.Zero, out needReboot);
+            Log.Write("DriverPackageUninstall ({0}, 0x{1})", inf, Options.DifxFlags.ToString("X"));
+            installResult = difxDpUnnstall(inf, Options.DifxFlags, IntPtr.Zero, out needReboot);
             TimeSpan duration = DateTime.Now.Subtract(start);
             Log.Write("    DriverPackageUninstall returns 0x{0}, NeedReboot={1}, Duration={2}",
               installResult.ToString("X"), needReboot, duration);

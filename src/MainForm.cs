@@ -73,10 +73,10 @@ namespace Wdkdi {
 		/// <summary>
 		/// Enables only the options that apply to the current action, then shows the stored flag
 		/// bits. Setting Checked raises the option handlers, but they write back the same bits, so
-		/// DivxFlags stays unchanged.
+		/// DifxFlags stays unchanged.
 		/// </summary>
 		private void SetOption() {
-			switch (Options.DivxFunction) {
+			switch (Options.DifxFunction) {
 				case 'i':
 					this.optErase.Enabled = false;
 					this.optForce.Enabled  = true;
@@ -105,12 +105,12 @@ namespace Wdkdi {
 			
 			// This runs after the Enabled switch, so a disabled box can still show as checked.
 			// butOk_Click ignores disabled boxes.
-			this.optErase.Checked = (0 != (Options.DivxFlags & DRIVER_PACKAGE_DELETE_FILES));
-			this.optForce.Checked = (0 != (Options.DivxFlags & DRIVER_PACKAGE_FORCE));
-			this.optPresent.Checked = (0 != (Options.DivxFlags & DRIVER_PACKAGE_ONLY_IF_DEVICE_PRESENT));
-			this.optRepair.Checked = (0 != (Options.DivxFlags & DRIVER_PACKAGE_REPAIR));
-			this.optSilent.Checked = (0 != (Options.DivxFlags & DRIVER_PACKAGE_SILENT));
-			this.optUnsigned.Checked = (0 != (Options.DivxFlags & DRIVER_PACKAGE_LEGACY_MODE));
+			this.optErase.Checked = (0 != (Options.DifxFlags & DRIVER_PACKAGE_DELETE_FILES));
+			this.optForce.Checked = (0 != (Options.DifxFlags & DRIVER_PACKAGE_FORCE));
+			this.optPresent.Checked = (0 != (Options.DifxFlags & DRIVER_PACKAGE_ONLY_IF_DEVICE_PRESENT));
+			this.optRepair.Checked = (0 != (Options.DifxFlags & DRIVER_PACKAGE_REPAIR));
+			this.optSilent.Checked = (0 != (Options.DifxFlags & DRIVER_PACKAGE_SILENT));
+			this.optUnsigned.Checked = (0 != (Options.DifxFlags & DRIVER_PACKAGE_LEGACY_MODE));
 		}		
 		
 		private void Wdkdi_Load(object sender, System.EventArgs e)
@@ -128,7 +128,7 @@ namespace Wdkdi {
 			// Checking a radio button raises its CheckedChanged handler, which calls SetOption.
 			// The handler only runs if the checked state actually changes, so Preinstall, checked
 			// from the start, gets its options set below.
-			switch (Options.DivxFunction) {
+			switch (Options.DifxFunction) {
 				case 'i':
 					this.actInstall.Checked = true;
 					break;
@@ -205,7 +205,7 @@ namespace Wdkdi {
 		private void actPreinstall_CheckedChanged(object sender, System.EventArgs e)
 		{
 			if (actPreinstall.Checked) {
-				Options.DivxFunction = 'p';
+				Options.DifxFunction = 'p';
 				SetOption();
 			}
 		}
@@ -213,7 +213,7 @@ namespace Wdkdi {
 		private void actInstall_CheckedChanged(object sender, System.EventArgs e)
 		{
 			if (actInstall.Checked) {
-				Options.DivxFunction = 'i';
+				Options.DifxFunction = 'i';
 				SetOption();
 			}
 		}
@@ -221,7 +221,7 @@ namespace Wdkdi {
 		private void actUninstall_CheckedChanged(object sender, System.EventArgs e)
 		{
 			if (actUninstall.Checked) {
-				Options.DivxFunction = 'd';
+				Options.DifxFunction = 'd';
 				SetOption();
 			}
 		}
@@ -229,54 +229,54 @@ namespace Wdkdi {
 		private void optErase_CheckedChanged(object sender, System.EventArgs e)
 		{
 			if (optErase.Checked) {
-				Options.DivxFlags |= DRIVER_PACKAGE_DELETE_FILES;
+				Options.DifxFlags |= DRIVER_PACKAGE_DELETE_FILES;
 			} else {
-				Options.DivxFlags &= ~DRIVER_PACKAGE_DELETE_FILES;
+				Options.DifxFlags &= ~DRIVER_PACKAGE_DELETE_FILES;
 			}
 		}
 
 		private void optForce_CheckedChanged(object sender, System.EventArgs e)
 		{
 			if (optForce.Checked) {
-				Options.DivxFlags |= DRIVER_PACKAGE_FORCE;
+				Options.DifxFlags |= DRIVER_PACKAGE_FORCE;
 			} else {
-				Options.DivxFlags &= ~DRIVER_PACKAGE_FORCE;
+				Options.DifxFlags &= ~DRIVER_PACKAGE_FORCE;
 			}
 		}
 
 		private void optPresent_CheckedChanged(object sender, System.EventArgs e)
 		{
 			if (optPresent.Checked) {
-				Options.DivxFlags |= DRIVER_PACKAGE_ONLY_IF_DEVICE_PRESENT;
+				Options.DifxFlags |= DRIVER_PACKAGE_ONLY_IF_DEVICE_PRESENT;
 			} else {
-				Options.DivxFlags &= ~DRIVER_PACKAGE_ONLY_IF_DEVICE_PRESENT;
+				Options.DifxFlags &= ~DRIVER_PACKAGE_ONLY_IF_DEVICE_PRESENT;
 			}
 		}
 
 		private void optRepair_CheckedChanged(object sender, System.EventArgs e)
 		{
 			if (optRepair.Checked) {
-				Options.DivxFlags |= DRIVER_PACKAGE_REPAIR;
+				Options.DifxFlags |= DRIVER_PACKAGE_REPAIR;
 			} else {
-				Options.DivxFlags &= ~DRIVER_PACKAGE_REPAIR;
+				Options.DifxFlags &= ~DRIVER_PACKAGE_REPAIR;
 			}
 		}
 
 		private void optSilent_CheckedChanged(object sender, System.EventArgs e)
 		{
 			if (optSilent.Checked) {
-				Options.DivxFlags |= DRIVER_PACKAGE_SILENT;
+				Options.DifxFlags |= DRIVER_PACKAGE_SILENT;
 			} else {
-				Options.DivxFlags &= ~DRIVER_PACKAGE_SILENT;
+				Options.DifxFlags &= ~DRIVER_PACKAGE_SILENT;
 			}
 		}
 
 		private void optUnsigned_CheckedChanged(object sender, System.EventArgs e)
 		{
 			if (optUnsigned.Checked) {
-				Options.DivxFlags |= DRIVER_PACKAGE_LEGACY_MODE;
+				Options.DifxFlags |= DRIVER_PACKAGE_LEGACY_MODE;
 			} else {
-				Options.DivxFlags &= ~DRIVER_PACKAGE_LEGACY_MODE;
+				Options.DifxFlags &= ~DRIVER_PACKAGE_LEGACY_MODE;
 			}
 		}
 
@@ -286,24 +286,24 @@ namespace Wdkdi {
 		/// </summary>
 		private void butOk_Click(object sender, System.EventArgs e)
 		{
-			Options.DivxFlags = 0;
+			Options.DifxFlags = 0;
 			if ((optErase.Enabled) && (optErase.Checked)) {
-				Options.DivxFlags |= DRIVER_PACKAGE_DELETE_FILES;
+				Options.DifxFlags |= DRIVER_PACKAGE_DELETE_FILES;
 			}
 			if ((optForce.Enabled) && (optForce.Checked)) {
-				Options.DivxFlags |= DRIVER_PACKAGE_FORCE;
+				Options.DifxFlags |= DRIVER_PACKAGE_FORCE;
 			}
 			if ((optPresent.Enabled) && (optPresent.Checked)) {
-				Options.DivxFlags |= DRIVER_PACKAGE_ONLY_IF_DEVICE_PRESENT;
+				Options.DifxFlags |= DRIVER_PACKAGE_ONLY_IF_DEVICE_PRESENT;
 			}
 			if ((optRepair.Enabled) && (optRepair.Checked)) {
-				Options.DivxFlags |= DRIVER_PACKAGE_REPAIR;
+				Options.DifxFlags |= DRIVER_PACKAGE_REPAIR;
 			}
 			if ((optSilent.Enabled) && (optSilent.Checked)) {
-				Options.DivxFlags |= DRIVER_PACKAGE_SILENT;
+				Options.DifxFlags |= DRIVER_PACKAGE_SILENT;
 			}
 			if ((optUnsigned.Enabled) && (optUnsigned.Checked)) {
-				Options.DivxFlags |= DRIVER_PACKAGE_LEGACY_MODE;
+				Options.DifxFlags |= DRIVER_PACKAGE_LEGACY_MODE;
 			}
 			
 			// The wait cursor covers only the synchronous install call. An exception from

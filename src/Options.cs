@@ -45,9 +45,9 @@ namespace Wdkdi
 		/// <summary>
 		/// i = install, p = preinstall, d or u = uninstall; the window opens on this action.
 		/// </summary>
-		internal static char DivxFunction = 'p';
+		internal static char DifxFunction = 'p';
 
-		internal static uint DivxFlags;
+		internal static uint DifxFlags;
 
 		internal static OrderEnum Order;
 

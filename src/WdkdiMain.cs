@@ -40,7 +40,7 @@ namespace Wdkdi
 				flag = !CheckArgs(args);
 				// Uninstall with bad arguments only logs and exits with code 0, so it never pops
 				// up a window during removal.
-				if (flag && (Options.DivxFunction == 'u'))
+				if (flag && (Options.DifxFunction == 'u'))
 				{
 					Log.Open(cmdLine);
 					Log.Write(">>> -m u and missing arguments");
@@ -98,27 +98,27 @@ namespace Wdkdi
 				switch (c2)
 				{
 				case 'e':
-					Options.DivxFlags |= 32u;
+					Options.DifxFlags |= 32u;
 					continue;
 				case 'f':
-					Options.DivxFlags |= 4u;
+					Options.DifxFlags |= 4u;
 					continue;
 				case 'm':
 				{
 					Options.Order |= Options.OrderEnum.DIFxInst;
 					if (string.Compare(xGetopt.Optarg, "i", StringComparison.OrdinalIgnoreCase) == 0)
 					{
-						Options.DivxFunction = 'i';
+						Options.DifxFunction = 'i';
 						continue;
 					}
 					if (string.Compare(xGetopt.Optarg, "p", StringComparison.OrdinalIgnoreCase) == 0)
 					{
-						Options.DivxFunction = 'p';
+						Options.DifxFunction = 'p';
 						continue;
 					}
 					if (string.Compare(xGetopt.Optarg, "d", StringComparison.OrdinalIgnoreCase) == 0)
 					{
-						Options.DivxFunction = 'd';
+						Options.DifxFunction = 'd';
 						continue;
 					}
 					if (string.Compare(xGetopt.Optarg, "u", StringComparison.OrdinalIgnoreCase) == 0)
@@ -129,7 +129,7 @@ namespace Wdkdi
 							// still overrides it.
 							Options.DriverPath = GetOldDriverDirectory();
 						}
-						Options.DivxFunction = 'u';
+						Options.DifxFunction = 'u';
 						continue;
 					}
 					num++;
@@ -139,16 +139,16 @@ namespace Wdkdi
 					Options.LogPath = xGetopt.Optarg;
 					continue;
 				case 'p':
-					Options.DivxFlags |= 8u;
+					Options.DifxFlags |= 8u;
 					continue;
 				case 'r':
-					Options.DivxFlags |= 1u;
+					Options.DifxFlags |= 1u;
 					continue;
 				case 's':
-					Options.DivxFlags |= 2u;
+					Options.DifxFlags |= 2u;
 					continue;
 				case 'u':
-					Options.DivxFlags |= 16u;
+					Options.DifxFlags |= 16u;
 					continue;
 				case 'V':
 					switch (xGetopt.Optarg.ToUpper())
@@ -202,7 +202,7 @@ namespace Wdkdi
 			}
 			if ((Options.Order & Options.OrderEnum.DIFxInst) != 0)
 			{
-				if (Options.DivxFunction == 'u')
+				if (Options.DifxFunction == 'u')
 				{
 					if (string.IsNullOrEmpty(Options.DriverPath))
 					{
@@ -235,7 +235,7 @@ namespace Wdkdi
 				return false;
 			}
 			// Uninstall skips the hardware rescan.
-			if (Options.DivxFunction != 'u')
+			if (Options.DifxFunction != 'u')
 			{
 				Options.Order |= Options.OrderEnum.PnPScan;
 			}

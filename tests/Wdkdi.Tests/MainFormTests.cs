@@ -23,8 +23,8 @@ namespace Wdkdi.Tests
 			Options.DriverPath = null;
 			Options.LogPath = null;
 			Options.LogAppend = false;
-			Options.DivxFunction = 'p';
-			Options.DivxFlags = 0;
+			Options.DifxFunction = 'p';
+			Options.DifxFlags = 0;
 			form = new MainForm();
 			form.Show();
 			Application.DoEvents();
