@@ -283,7 +283,7 @@ namespace Wdkdi
       if (wildUsbenumpath != null)
       {
         // Install and preinstall both remove and then recreate the parent. Uninstall only removes
-        // it, and only when flag bit 0x20 is set in DifxFlags.
+        // it, and only when DifxFlags holds DRIVER_PACKAGE_DELETE_FILES.
         if (Options.DifxFunction == 'i' || Options.DifxFunction == 'p')
         {
           start = DateTime.Now;
@@ -317,7 +317,7 @@ namespace Wdkdi
             infStat.rebootCount++;
         }
         else if ((Options.DifxFunction == 'u' || Options.DifxFunction == 'd')
-          && (Options.DifxFlags & 0x00000020) != 0)
+          && (Options.DifxFlags & DIFxApi.DRIVER_PACKAGE_DELETE_FILES) != 0)
         {
           start = DateTime.Now;
           Log.Write("");
@@ -444,117 +444,117 @@ namespace Wdkdi
       // no matching device, and every other code, known or not, as an error.
       switch (installResult)
       {
-        case 0x00000000: // SUCCESS:
+        case DIFxApi.ERROR_SUCCESS:
           Log.Write("    SUCCESS(0)");
           infStat.successCount++;
           return;
 
-        case 0x00000001:  // ERROR_INVALID_FUNCTION: The driver package is not for a PnP function driver.
+        case DIFxApi.ERROR_INVALID_FUNCTION:  // The driver package is not for a PnP function driver.
           Log.Write(">>> ERROR_INVALID_FUNCTION(0x{0}): The driver package is not for a " +
             "PnP function driver.", installResult.ToString("X"));
           break;
 
-        case 0x00000002: // ERROR_FILE_NOT_FOUND: The INF file that was specified by DriverPackageInfPath was not found.
+        case DIFxApi.ERROR_FILE_NOT_FOUND: // The INF file that was specified by DriverPackageInfPath was not found.
           Log.Write(">>> ERROR_FILE_NOT_FOUND(0x{0}): The INF file that was specified by " +
             "DriverPackageInfPath was not found.", installResult.ToString("X"));
           break;
 
-        case 0xE0000303: // ERROR_MISSING_FILE: DriverPackagePreinstall did not preinstall the driver package because files that are referenced by the INF file could not be found.
+        case DIFxApi.ERROR_MISSING_FILE: // DriverPackagePreinstall did not preinstall the driver package because files that are referenced by the INF file could not be found.
           Log.Write(">>> ERROR_MISSING_FILE(0x{0}): DriverPackagePreinstall did not " +
             "preinstall the driver package because files that are referenced by " +
             "the INF file could not be found.", installResult.ToString("X"));
           break;
 
-        case 0xE0000304: // ERROR_INVALID_CATALOG_DATA: The catalog file for the specified driver package is not valid or was not found.
+        case DIFxApi.ERROR_INVALID_CATALOG_DATA: // The catalog file for the specified driver package is not valid or was not found.
           Log.Write(">>> ERROR_INVALID_CATALOG_DATA(0x{0}): The catalog file for the " +
             "specified driver package is not valid or was not found.",
             installResult.ToString("X"));
           break;
 
-        case 0x00000005:  // ERROR_ACCESS_DENIED: A caller of DriverPackageInstall must be a member of the Administrators group to install a driver package.
+        case DIFxApi.ERROR_ACCESS_DENIED:  // A caller of DriverPackageInstall must be a member of the Administrators group to install a driver package.
           Log.Write(">>> ERROR_ACCESS_DENIED(0x{0}): A caller of DriverPackageInstall must be " +
             "a member of the Administrators group to install a driver package.",
             installResult.ToString("X"));
           break;
 
-        case 0x0000000a:  // ERROR_BAD_ENVIRONMENT: The current Microsoft Windows version does not support this operation.
+        case DIFxApi.ERROR_BAD_ENVIRONMENT:  // The current Microsoft Windows version does not support this operation.
           Log.Write(">>> ERROR_BAD_ENVIRONMENT(0x{0}): The current Microsoft Windows version " +
             "does not support this operation.", installResult.ToString("X"));
           break;
 
-        case 0x0000000E:  // ERROR_OUTOFMEMORY: Available system memory was insufficient to perform the operation.  
+        case DIFxApi.ERROR_OUTOFMEMORY:  // Available system memory was insufficient to perform the operation.  
           Log.Write(">>> ERROR_OUTOFMEMORY(0x{0}): Available system memory was insufficient to " +
             "perform the operation.", installResult.ToString("X"));
           break;
 
-        case 0x00000020: // ERROR_SHARING_VIOLATION: A component of the driver package in the driver store is locked by a thread or process.
+        case DIFxApi.ERROR_SHARING_VIOLATION: // A component of the driver package in the driver store is locked by a thread or process.
           Log.Write(">>> ERROR_SHARING_VIOLATION(0x{0}): A component of the driver package in the driver " +
             "store is locked by a thread or process. This error can occur if " +
             "a process or thread, other than the thread or process of the caller, " +
             "is currently accessing the same driver package as the caller.", installResult.ToString("X"));
           break;
 
-        case 0x00000052:  // ERROR_CANNOT_MAKE: DriverPackagePreinstall did not preinstall the driver package.
+        case DIFxApi.ERROR_CANNOT_MAKE:  // DriverPackagePreinstall did not preinstall the driver package.
           Log.Write(">>> ERROR_CANNOT_MAKE(0x{0}): DriverPackagePreinstall did not preinstall " +
             "the driver package.", installResult.ToString("X"));
           break;
 
-        case 0x0000007B:  // ERROR_INVALID_NAME: The specified INF file path is not valid. 
+        case DIFxApi.ERROR_INVALID_NAME:  // The specified INF file path is not valid. 
           Log.Write(">>> ERROR_INVALID_NAME(0x{0}): The specified INF file path is not " +
             "valid. ", installResult.ToString("X"));
           break;
 
-        case 0xE0000247:  // ERROR_DRIVER_STORE_ADD_FAILED: A problem was encountered while attempting to add the driver to the store.
+        case DIFxApi.ERROR_DRIVER_STORE_ADD_FAILED:  // A problem was encountered while attempting to add the driver to the store.
           Log.Write(">>> ERROR_DRIVER_STORE_ADD_FAILED(0x{0}): A problem was encountered while " +
             "attempting to add the driver to the store.", installResult.ToString("X"));
           break;
 
-        case 0x00000057:  // ERROR_INVALID_PARAMETER: A supplied parameter is not valid. 
+        case DIFxApi.ERROR_INVALID_PARAMETER:  // A supplied parameter is not valid. 
           Log.Write(">>> ERROR_INVALID_PARAMETER(0x{0}): A supplied parameter is not valid.",
             installResult.ToString("X"));
           break;
 
-        case 0x00000643:  // ERROR_INSTALL_FAILURE: The installation failed.
+        case DIFxApi.ERROR_INSTALL_FAILURE:  // The installation failed.
           Log.Write(">>> ERROR_INSTALL_FAILURE(0x{0}): The installation failed.",
             installResult.ToString("X"));
           break;
 
-        case 0x0000065E:  // ERROR_UNSUPPORTED_TYPE: The driver package type is not supported.
+        case DIFxApi.ERROR_UNSUPPORTED_TYPE:  // The driver package type is not supported.
           Log.Write(">>> ERROR_UNSUPPORTED_TYPE(0x{0}): The driver package type is not supported.",
             installResult.ToString("X"));
           break;
 
-        case 0x00000780:  // ERROR_CANT_ACCESS_FILE: The specified INF file is in the system INF file directory.
+        case DIFxApi.ERROR_CANT_ACCESS_FILE:  // The specified INF file is in the system INF file directory.
           Log.Write(">>> ERROR_CANT_ACCESS_FILE(0x{0}): DriverPackageInstall could not preinstall the " +
             "driver package because the specified INF file is in the system INF file directory. ",
             installResult.ToString("X"));
           break;
 
-        case 0x000000B7:  // ERROR_ALREADY_EXISTS: The driver package is already preinstalled and was not preinstalled again.
+        case DIFxApi.ERROR_ALREADY_EXISTS:  // The driver package is already preinstalled and was not preinstalled again.
           Log.Write(">>> ERROR_ALREADY_EXISTS(0x{0}): The driver package is already preinstalled " +
             "and was not preinstalled again.", installResult.ToString("X"));
           break;
 
-        case 0xE0000300:  // ERROR_DEPENDENT_APPLICATIONS_EXIST: DriverPackageUninstall removed an association between the driver package and the specified application but the function did not uninstall the driver package because other applications are associated with the driver package.
+        case DIFxApi.ERROR_DEPENDENT_APPLICATIONS_EXIST:  // DriverPackageUninstall removed an association between the driver package and the specified application but the function did not uninstall the driver package because other applications are associated with the driver package.
           Log.Write(">>> ERROR_DEPENDENT_APPLICATIONS_EXIST(0x{0}): DriverPackageUninstall removed " +
             "an association between the driver package and the specified application but " +
             "the function did not uninstall the driver package because other applications are " +
             "associated with the driver package.", installResult.ToString("X"));
           break;
 
-        case 0xE0000301:  // ERROR_NO_DEVICE_ID: The driver package specifies no supported hardware or compatible identifier.
+        case DIFxApi.ERROR_NO_DEVICE_ID:  // The driver package specifies no supported hardware or compatible identifier.
           Log.Write(">>> ERROR_NO_DEVICE_ID(0x{0}): The driver package does not specify a hardware " +
             "identifier or compatible identifier that is supported by the current platform.",
             installResult.ToString("X"));
           break;
 
-        case 0xE0000302:  // ERROR_DRIVER_PACKAGE_NOT_IN_STORE: No corresponding INF file in the driver store.
+        case DIFxApi.ERROR_DRIVER_PACKAGE_NOT_IN_STORE:  // No corresponding INF file in the driver store.
           Log.Write(">>> ERROR_DRIVER_PACKAGE_NOT_IN_STORE(0x{0}): There is no INF file in the driver " +
             "store that corresponds to the INF file that was specified by DriverPackageInfPath.",
             installResult.ToString("X"));
           break;
 
-        case 0x00000103:  // ERROR_NO_MORE_ITEMS:
+        case DIFxApi.ERROR_NO_MORE_ITEMS:
           //The specified driver package was not installed for matching devices because the driver packages already installed for the matching devices are a better match for the devices than the specified driver package.
           Log.Write(">>> ERROR_NO_MORE_ITEMS(0x{0}): The specified driver package was not installed for " +
             "matching devices because the driver packages already installed for the matching " +
@@ -562,42 +562,42 @@ namespace Wdkdi
             installResult.ToString("X"));
           break;
 
-        case 0xCE: // ERROR_FILENAME_EXCED_RANGE: The INF file path, in characters, that was specified by DriverPackageInfPath is greater than the maximum supported path length. For more information about path length, see Specifying a Driver Package INF File Path.
+        case DIFxApi.ERROR_FILENAME_EXCED_RANGE: // The INF file path, in characters, that was specified by DriverPackageInfPath is greater than the maximum supported path length. For more information about path length, see Specifying a Driver Package INF File Path.
           Log.Write(">>> ERROR_FILENAME_EXCED_RANGE(0x{0}): TThe INF file path, in characters, that was " +
             "specified by DriverPackageInfPath is greater than the maximum supported path length. " +
             "For more information about path length, see Specifying a Driver Package INF File " +
             "Path.", installResult.ToString("X"));
           break;
 
-        case 0xE0000234:  // ERROR_DRIVER_NONNATIVE: The service binary is not compatible with the platform.
+        case DIFxApi.ERROR_DRIVER_NONNATIVE:  // The service binary is not compatible with the platform.
           Log.Write(">>> ERROR_DRIVER_NONNATIVE(0x{0}): Solution: Ensure that the service binary is " +
             "compatible with the platform (such as NTAMD64) on which your machine is running.",
             installResult.ToString("X"));
           break;
 
-        case 0xE0000235:  // ERROR_IN_WOW64:
+        case DIFxApi.ERROR_IN_WOW64:
           // The 32-bit version DIFxAPI does not work on Win64 systems. A 64-bit version of DIFxAPI is required.
           Log.Write(">>> ERROR_IN_WOW64(0x{0}): The 32-bit version DIFxAPI does not work on Win64 " +
             "systems. A 64-bit version of DIFxAPI is required.", installResult.ToString("X"));
           break;
 
-        case 0x800B0100:  // TRUST_E_NOSIGNATURE (no driver package is signed)
+        case DIFxApi.TRUST_E_NOSIGNATURE:  // no driver package is signed
           Log.Write(">>> TRUST_E_NOSIGNATURE(0x{0}): The driver package is not signed.",
             installResult.ToString("X"));
           break;
 
-        case 0x800B0101:  // CERT_E_EXPIRED: The signing certificate is expired.
+        case DIFxApi.CERT_E_EXPIRED:  // The signing certificate is expired.
           Log.Write(">>> CERT_E_EXPIRED(0x{0}): The signing certificate is expired.",
             installResult.ToString("X"));
           break;
 
-        case 0x800B0109:  // CERT_E_UNTRUSTEDROOT: The catalog file has an Authenticode signature whose certificate chain terminates in a root certificate that is not trusted.
+        case DIFxApi.CERT_E_UNTRUSTEDROOT:  // The catalog file has an Authenticode signature whose certificate chain terminates in a root certificate that is not trusted.
           Log.Write(">>> CERT_E_UNTRUSTEDROOT(0x{0}): The catalog file has an Authenticode " +
             "signature whose certificate chain terminates in a root certificate that is " +
             "not trusted.", installResult.ToString("X"));
           break;
 
-        case 0x800B0110:  // CERT_E_WRONG_USAGE: The certificate for the driver package is not valid for the requested usage. If the driver package does not have a valid WHQL signature, DriverPackageInstall returns this error if, in response to a driver signing dialog box, the user chose not to install a driver package, or if the caller specified the DRIVER_PACKAGE_SILENT flag.
+        case DIFxApi.CERT_E_WRONG_USAGE:  // The certificate for the driver package is not valid for the requested usage. If the driver package does not have a valid WHQL signature, DriverPackageInstall returns this error if, in response to a driver signing dialog box, the user chose not to install a driver package, or if the caller specified the DRIVER_PACKAGE_SILENT flag.
           Log.Write(">>> CERT_E_WRONG_USAGE(0x{0}): The certificate for the driver package is not valid " +
             "for the requested usage. If the driver package does not have a valid WHQL signature, " +
             "DriverPackageInstall returns this error if, in response to a driver signing dialog box, " +
@@ -605,24 +605,24 @@ namespace Wdkdi
             "DRIVER_PACKAGE_SILENT flag.", installResult.ToString("X"));
           break;
 
-        case 0x80092003:  // CRYPT_E_FILE_ERROR: The catalog file for the specified driver package was not found; or possibly, some other error occurred when DriverPackageInstall attempted to verify the driver package signature.
+        case DIFxApi.CRYPT_E_FILE_ERROR:  // The catalog file for the specified driver package was not found; or possibly, some other error occurred when DriverPackageInstall attempted to verify the driver package signature.
           Log.Write(">>> CRYPT_E_FILE_ERROR(0x{0}): The catalog file for the specified driver package was " +
             "not found; or possibly, some other error occurred when DriverPackageInstall attempted to verify " +
             "the driver package signature.", installResult.ToString("X"));
           break;
 
-        case 0xE000023F:  // ERROR_NO_AUTHENTICODE_CATALOG: A file could not be verified because it does not have an associated catalog signed via Authenticode(tm).
+        case DIFxApi.ERROR_NO_AUTHENTICODE_CATALOG:  // A file could not be verified because it does not have an associated catalog signed via Authenticode(tm).
           Log.Write(">>> ERROR_NO_AUTHENTICODE_CATALOG(0x{0}): A file could not be verified because " +
             "it does not have an associated catalog signed via Authenticode(tm).", installResult.ToString("X"));
           break;
 
-        case 0xE0000244:  // ERROR_SIGNATURE_OSATTRIBUTE_MISMATCH: The signing certificate is not valid for the current Windows version or it is expired.
+        case DIFxApi.ERROR_SIGNATURE_OSATTRIBUTE_MISMATCH:  // The signing certificate is not valid for the current Windows version or it is expired.
           Log.Write(">>> ERROR_SIGNATURE_OSATTRIBUTE_MISMATCH(0x{0}): The signing certificate is not " +
             "valid for the current Windows version or it is expired.", installResult.ToString("X"));
           break;
 
         // No matching device is logged with "---" instead of ">>>" and is not counted as an error.
-        case 0xE000020B: // ERROR_NO_SUCH_DEVINST: no matching device
+        case DIFxApi.ERROR_NO_SUCH_DEVINST: // no matching device
           Log.Write("--- ERROR_NO_SUCH_DEVINST(0x{0}): The driver package was not installed on any " +
             "device because there are no matching devices in the device tree.", installResult.ToString("X"));
           infStat.noInstCount++;
@@ -660,7 +660,7 @@ namespace Wdkdi
 
         case DIFxApi.DIFXAPI_LOG.DIFXAPI_ERROR:
           // No matching device is logged with "---" here, the same mild marker PrintResult uses.
-          if (ErrorCode == 0xE000020B)  // ERROR_NO_SUCH_DEVINST
+          if (ErrorCode == DIFxApi.ERROR_NO_SUCH_DEVINST)
             Log.Write("    --- ERROR:   {0}, ErrorCode=0x{1}", EventDescription, ErrorCode.ToString("X"));
           else
             Log.Write("    >>> ERROR:   {0}, ErrorCode=0x{1}", EventDescription, ErrorCode.ToString("X"));

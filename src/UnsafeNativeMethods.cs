@@ -64,10 +64,7 @@ namespace Wdkdi
         internal const UInt32 ERROR_OUTOFMEMORY = 0x0000000E;
         internal const UInt32 ERROR_SHARING_VIOLATION = 0x00000020;
         internal const UInt32 ERROR_SIGNATURE_OSATTRIBUTE_MISMATCH = 0xE0000244;
-        /// <summary>
-        /// The written hex has an extra leading zero; its value is 0x65E.
-        /// </summary>
-        internal const UInt32 ERROR_UNSUPPORTED_TYPE = 0x00000065E;
+        internal const UInt32 ERROR_UNSUPPORTED_TYPE = 0x0000065E;
         internal const UInt32 TRUST_E_NOSIGNATURE = 0x800B0100;
 
         /// <summary>

@@ -98,10 +98,10 @@ namespace Wdkdi
 				switch (c2)
 				{
 				case 'e':
-					Options.DifxFlags |= 32u;
+					Options.DifxFlags |= DIFxApi.DRIVER_PACKAGE_DELETE_FILES;
 					continue;
 				case 'f':
-					Options.DifxFlags |= 4u;
+					Options.DifxFlags |= DIFxApi.DRIVER_PACKAGE_FORCE;
 					continue;
 				case 'm':
 				{
@@ -139,16 +139,16 @@ namespace Wdkdi
 					Options.LogPath = xGetopt.Optarg;
 					continue;
 				case 'p':
-					Options.DifxFlags |= 8u;
+					Options.DifxFlags |= DIFxApi.DRIVER_PACKAGE_ONLY_IF_DEVICE_PRESENT;
 					continue;
 				case 'r':
-					Options.DifxFlags |= 1u;
+					Options.DifxFlags |= DIFxApi.DRIVER_PACKAGE_REPAIR;
 					continue;
 				case 's':
-					Options.DifxFlags |= 2u;
+					Options.DifxFlags |= DIFxApi.DRIVER_PACKAGE_SILENT;
 					continue;
 				case 'u':
-					Options.DifxFlags |= 16u;
+					Options.DifxFlags |= DIFxApi.DRIVER_PACKAGE_LEGACY_MODE;
 					continue;
 				case 'V':
 					switch (xGetopt.Optarg.ToUpper())

@@ -66,7 +66,7 @@ namespace Wdkdi
                         driverPath = g.Optarg;
                         break;
                     case 'e':
-                        instOption.flags |= 0x20u;
+                        instOption.flags |= UnsafeNativeMethods.DRIVER_PACKAGE_DELETE_FILES;
                         break;
                     case 'f':
                         instOption.flags |= UnsafeNativeMethods.DRIVER_PACKAGE_FORCE;
@@ -567,7 +567,7 @@ namespace Wdkdi
             foreach (string infPath in infList)
             {
                 infStat.infCount++;
-                p.StartInfo.Arguments = "-C -D -d \"" + infPath + "\" -m " + instOption.mode + ((instOption.flags & 0x20u) != 0 ? " -e" : "") + ((instOption.flags & UnsafeNativeMethods.DRIVER_PACKAGE_FORCE) != 0 ? " -f" : "") +
+                p.StartInfo.Arguments = "-C -D -d \"" + infPath + "\" -m " + instOption.mode + ((instOption.flags & UnsafeNativeMethods.DRIVER_PACKAGE_DELETE_FILES) != 0 ? " -e" : "") + ((instOption.flags & UnsafeNativeMethods.DRIVER_PACKAGE_FORCE) != 0 ? " -f" : "") +
                     ((instOption.flags & UnsafeNativeMethods.DRIVER_PACKAGE_ONLY_IF_DEVICE_PRESENT) != 0 ? " -p" : "") + ((instOption.flags & UnsafeNativeMethods.DRIVER_PACKAGE_SILENT) != 0 ? " -s" : "") +
                     ((instOption.flags & UnsafeNativeMethods.DRIVER_PACKAGE_REPAIR) != 0 ? " -r" : "") + ((instOption.flags & UnsafeNativeMethods.DRIVER_PACKAGE_LEGACY_MODE) != 0 ? " -u" : "");
                 LogWriteLine("Start " + p.StartInfo.FileName + " with " + p.StartInfo.Arguments);
@@ -590,98 +590,98 @@ namespace Wdkdi
             {
                 switch (installResult)
                 {
-                    case 1:
+                    case UnsafeNativeMethods.ERROR_INVALID_FUNCTION:
                         LogWriteLine(">>> ERROR_INVALID_FUNCTION(" + installResult.ToString("X") + "): The driver package is not for a PnP function driver.");
                         break;
-                    case 2:
+                    case UnsafeNativeMethods.ERROR_FILE_NOT_FOUND:
                         LogWriteLine(">>> ERROR_FILE_NOT_FOUND(" + installResult.ToString("X") + "): The INF file that was specified by DriverPackageInfPath was not found.");
                         break;
-                    case 0xE0000303:
+                    case UnsafeNativeMethods.ERROR_MISSING_FILE:
                         LogWriteLine(">>> ERROR_MISSING_FILE(" + installResult.ToString("X") + "): DriverPackagePreinstall did not preinstall the driver package because files that are referenced by the INF file could not be found.");
                         break;
-                    case 0xE0000304:
+                    case UnsafeNativeMethods.ERROR_INVALID_CATALOG_DATA:
                         LogWriteLine(">>> ERROR_INVALID_CATALOG_DATA(" + installResult.ToString("X") + "): The catalog file for the specified driver package is not valid or was not found.");
                         break;
-                    case 5:
+                    case UnsafeNativeMethods.ERROR_ACCESS_DENIED:
                         LogWriteLine(">>> ERROR_ACCESS_DENIED(" + installResult.ToString("X") + "): A caller of DriverPackageInstall must be a member of the Administrators group to install a driver package."); 
                         break;
-                    case 0x57:                   
+                    case UnsafeNativeMethods.ERROR_INVALID_PARAMETER:
                         LogWriteLine(">>> ERROR_INVALID_PARAMETER(" + installResult.ToString("X") + "): A supplied parameter is not valid.");
                         break;
-                    case 0xA:
+                    case UnsafeNativeMethods.ERROR_BAD_ENVIRONMENT:
                         LogWriteLine(">>> ERROR_BAD_ENVIRONMENT(" + installResult.ToString("X") + "): The current Microsoft Windows version does not support this operation.");
                         break;
-                    case 0x20:
+                    case UnsafeNativeMethods.ERROR_SHARING_VIOLATION:
                         LogWriteLine(">>> ERROR_SHARING_VIOLATION(" + installResult.ToString("X") + "): A component of the driver package in the driver store is locked by a thread or process. This error can occur if a process or thread, other than the thread or process of the caller, is currently accessing the same driver package as the caller.");
                         break;
-                    case 0xE:
+                    case UnsafeNativeMethods.ERROR_OUTOFMEMORY:
                         LogWriteLine(">>> ERROR_OUTOFMEMORY(" + installResult.ToString("X") + "): Available system memory was insufficient to perform the operation.");
                         break;
-                    case 0x52:
+                    case UnsafeNativeMethods.ERROR_CANNOT_MAKE:
                         LogWriteLine(">>> ERROR_CANNOT_MAKE(" + installResult.ToString("X") + "): DriverPackagePreinstall did not preinstall the driver package.");
                         break;
-                    case 0xCE:
+                    case UnsafeNativeMethods.ERROR_FILENAME_EXCED_RANGE:
                         LogWriteLine(">>> ERROR_FILENAME_EXCED_RANGE(" + installResult.ToString("X") + "): TThe INF file path, in characters, that was specified by DriverPackageInfPath is greater than the maximum supported path length. For more information about path length, see Specifying a Driver Package INF File Path.");
                         break;
-                    case 0xE000023F:
+                    case UnsafeNativeMethods.ERROR_NO_AUTHENTICODE_CATALOG:
                         LogWriteLine(">>> ERROR_NO_AUTHENTICODE_CATALOG(" + installResult.ToString("X") + "): A file could not be verified because it does not have an associated catalog signed via Authenticode(tm).");
                         break;
-                    case 0xE0000244:
+                    case UnsafeNativeMethods.ERROR_SIGNATURE_OSATTRIBUTE_MISMATCH:
                         LogWriteLine(">>> ERROR_SIGNATURE_OSATTRIBUTE_MISMATCH(" + installResult.ToString("X") + "): The signing certificate is not valid for the current Windows version or it is expired.");
                         break;
-                    case 0xB7:
+                    case UnsafeNativeMethods.ERROR_ALREADY_EXISTS:
                         LogWriteLine(">>> ERROR_ALREADY_EXISTS(" + installResult.ToString("X") + "): The driver package is already preinstalled and was not preinstalled again.");
                         break;
-                    case 0x643:
+                    case UnsafeNativeMethods.ERROR_INSTALL_FAILURE:
                         LogWriteLine(">>> ERROR_INSTALL_FAILURE(" + installResult.ToString("X") + "): The installation failed.");
                         break;
-                    case 0xE0000235:
+                    case UnsafeNativeMethods.ERROR_IN_WOW64:
                         LogWriteLine(">>> ERROR_IN_WOW64(" + installResult.ToString("X") + "): The 32-bit version DIFxAPI does not work on Win64 systems. A 64-bit version of DIFxAPI is required.");
                         break;
-                    case 0x7B:
+                    case UnsafeNativeMethods.ERROR_INVALID_NAME:
                         LogWriteLine(">>> ERROR_INVALID_NAME(" + installResult.ToString("X") + "): The specified INF file path is not valid. ");
                         break;
-                    case 0x65E:
+                    case UnsafeNativeMethods.ERROR_UNSUPPORTED_TYPE:
                         LogWriteLine(">>> ERROR_UNSUPPORTED_TYPE(" + installResult.ToString("X") + "): The driver package type is not supported.");
                         break;
-                    case 0xE0000247:
+                    case UnsafeNativeMethods.ERROR_DRIVER_STORE_ADD_FAILED:
                         LogWriteLine(">>> ERROR_DRIVER_STORE_ADD_FAILED(" + installResult.ToString("X") + "): A problem was encountered while attempting to add the driver to the store.");
                         break;
-                    case 0x103:
+                    case UnsafeNativeMethods.ERROR_NO_MORE_ITEMS:
                         LogWriteLine(">>> ERROR_NO_MORE_ITEMS(" + installResult.ToString("X") + "): The specified driver package was not installed for matching devices because the driver packages already installed for the matching devices are a better match for the devices than the specified driver package.");
                         break;
-                    case 0x780:
+                    case UnsafeNativeMethods.ERROR_CANT_ACCESS_FILE:
                         LogWriteLine(">>> ERROR_CANT_ACCESS_FILE(" + installResult.ToString("X") + "): DriverPackageInstall could not preinstall the driver package because the specified INF file is in the system INF file directory. ");
                         break;
-                    case 0xE0000300:
+                    case UnsafeNativeMethods.ERROR_DEPENDENT_APPLICATIONS_EXIST:
                         LogWriteLine(">>> ERROR_DEPENDENT_APPLICATIONS_EXIST(" + installResult.ToString("X") + "): DriverPackageUninstall removed an association between the driver package and the specified application but the function did not uninstall the driver package because other applications are associated with the driver package.");
                         break;
-                    case 0xE0000301:
+                    case UnsafeNativeMethods.ERROR_NO_DEVICE_ID:
                         LogWriteLine(">>> ERROR_NO_DEVICE_ID(" + installResult.ToString("X") + "): The driver package does not specify a hardware identifier or compatible identifier that is supported by the current platform.");
                         break;
-                    case 0xE0000302:
+                    case UnsafeNativeMethods.ERROR_DRIVER_PACKAGE_NOT_IN_STORE:
                         LogWriteLine(">>> ERROR_DRIVER_PACKAGE_NOT_IN_STORE(" + installResult.ToString("X") + "): There is no INF file in the driver store that corresponds to the INF file that was specified by DriverPackageInfPath.");
                         break;
-                    case 0xE000020B:
+                    case UnsafeNativeMethods.ERROR_NO_SUCH_DEVINST:
                         LogWriteLine("--- ERROR_NO_SUCH_DEVINST(" + installResult.ToString("X") + "): The driver package was not installed on any device because there are no matching devices in the device tree.");
                         infStat.noInstCount = infStat.noInstCount + 1;
                         return;
-                    case 0x800B0100:
+                    case UnsafeNativeMethods.TRUST_E_NOSIGNATURE:
                         LogWriteLine(">>> TRUST_E_NOSIGNATURE(" + installResult.ToString("X") + "): The driver package is not signed.");
                         break;
-                    case 0x800B0101:
+                    case UnsafeNativeMethods.CERT_E_EXPIRED:
                         LogWriteLine(">>> CERT_E_EXPIRED(" + installResult.ToString("X") + "): The signing certificate is expired.");
                         break;
-                    case 0xE0000234:
+                    case UnsafeNativeMethods.ERROR_DRIVER_NONNATIVE:
                         LogWriteLine(">>> ERROR_DRIVER_NONNATIVE(" + installResult.ToString("X") + "): Solution: Ensure that the service binary is compatible with the platform (such as NTAMD64) on which your machine is running.");
                         break;
-                    case 0x800B0109:
+                    case UnsafeNativeMethods.CERT_E_UNTRUSTEDROOT:
                         LogWriteLine(">>> CERT_E_UNTRUSTEDROOT(" + installResult.ToString("X") + "): The catalog file has an Authenticode signature whose certificate chain terminates in a root certificate that is not trusted.");
                         break;
-                    case 0x800B0110:
+                    case UnsafeNativeMethods.CERT_E_WRONG_USAGE:
                         LogWriteLine(">>> CERT_E_WRONG_USAGE(" + installResult.ToString("X") + "): The certificate for the driver package is not valid for the requested usage. If the driver package does not have a valid WHQL signature, DriverPackageInstall returns this error if, in response to a driver signing dialog box, the user chose not to install a driver package, or if the caller specified the DRIVER_PACKAGE_SILENT flag.");
                         break;
-                    case 0x80092003:
+                    case UnsafeNativeMethods.CRYPT_E_FILE_ERROR:
                         LogWriteLine(">>> CRYPT_E_FILE_ERROR(" + installResult.ToString("X") + "): The catalog file for the specified driver package was not found; or possibly, some other error occurred when DriverPackageInstall attempted to verify the driver package signature.");
                         break;
                     default:
@@ -709,8 +709,8 @@ namespace Wdkdi
                     LogWriteLine("    --- WARNING: " + EventDescription + ", ErrorCode=" + ErrorCode.ToString("X"));
                     break;
                 case UnsafeNativeMethods.DIFXAPI_LOG.DIFXAPI_ERROR:
-                    // ErrorCode = 0xE000020B(3758096907) = no matching device, not logged as a real error
-                    if (ErrorCode == 0xE000020B)
+                    // no matching device, not logged as a real error
+                    if (ErrorCode == UnsafeNativeMethods.ERROR_NO_SUCH_DEVINST)
                         LogWriteLine("    --- ERROR:   " + EventDescription + ", ErrorCode=" + ErrorCode.ToString("X"));
                     else
                         LogWriteLine("    >>> ERROR:   " + EventDescription + ", ErrorCode=" + ErrorCode.ToString("X"));
