@@ -25,22 +25,20 @@ namespace Wdkdi
 			int result = 0;
 			StringBuilder stringBuilder = new StringBuilder(64);
 			stringBuilder.Append("   ");
-			string[] array = args;
-			foreach (string value in array)
+			foreach (string value in args)
 			{
 				stringBuilder.Append(" " + value);
 			}
 			cmdLine = stringBuilder.ToString();
-			stringBuilder = null;
-			bool flag = true;
+			bool showWindow = true;
 			if (args.Length != 0)
 			{
 				// A false result from CheckArgs, or no arguments at all, means the window is shown
 				// instead of running steps.
-				flag = !CheckArgs(args);
+				showWindow = !CheckArgs(args);
 				// Uninstall with bad arguments only logs and exits with code 0, so it never pops
 				// up a window during removal.
-				if (flag && (Options.DifxFunction == 'u'))
+				if (showWindow && (Options.DifxFunction == 'u'))
 				{
 					Log.Open(cmdLine);
 					Log.Write(">>> -m u and missing arguments");
@@ -48,7 +46,7 @@ namespace Wdkdi
 					Environment.Exit(0);
 				}
 			}
-			if (flag)
+			if (showWindow)
 			{
 				Application.EnableVisualStyles();
 				Application.SetCompatibleTextRenderingDefault(false);
@@ -77,25 +75,24 @@ namespace Wdkdi
 
 		private static bool CheckArgs(string[] args)
 		{
-			int num = 0;
+			int errorCount = 0;
 			XGetoptCS.XGetopt xGetopt = new XGetoptCS.XGetopt();
 			char c;
 			// The option string lists d, m, o, V and v as taking a value; any unlisted letter
 			// falls through to the error count.
 			while ((c = xGetopt.Getopt(args.Length, args, "Dad:efm:o:prsuV:v:")) != 0)
 			{
-				char c2 = c;
-				if (c2 ==  'a')
+				if (c == 'a')
 				{
 					Options.LogAppend = true;
 					continue;
 				}
-				if (c2 == 'd')
+				if (c == 'd')
 				{
 					Options.DriverPath = xGetopt.Optarg;
 					continue;
 				}
-				switch (c2)
+				switch (c)
 				{
 				case 'e':
 					Options.DifxFlags |= DIFxApi.DRIVER_PACKAGE_DELETE_FILES;
@@ -132,7 +129,7 @@ namespace Wdkdi
 						Options.DifxFunction = 'u';
 						continue;
 					}
-					num++;
+					errorCount++;
 					continue;
 				}
 				case 'o':
@@ -178,7 +175,7 @@ namespace Wdkdi
 						Options.RemoveVendor = Options.RemoveEnum.All;
 						break;
 					default:
-						num++;
+						errorCount++;
 						break;
 					}
 					// Set even for an unknown vendor letter, which has already raised the error
@@ -193,12 +190,12 @@ namespace Wdkdi
 				case 'D':
 					continue;
 				}
-				num++;
+				errorCount++;
 			}
 			// A leftover option argument after parsing is counted as an error.
 			if (!string.IsNullOrEmpty(xGetopt.Optarg))
 			{
-				num++;
+				errorCount++;
 			}
 			if ((Options.Order & Options.OrderEnum.DIFxInst) != 0)
 			{
@@ -213,24 +210,24 @@ namespace Wdkdi
 				}
 				else if (string.IsNullOrEmpty(Options.DriverPath))
 				{
-					num++;
+					errorCount++;
 				}
 			}
 			if ((Options.Order & Options.OrderEnum.DeviceRemove) != 0)
 			{
 				if (string.IsNullOrEmpty(Options.Vid) && Options.RemoveVendor == Options.RemoveEnum.None)
 				{
-					num++;
+					errorCount++;
 				}
 				// A vendor ID shorter than 8 characters is rejected.
 				if (Options.Vid != null && Options.Vid.Length < 8)
 				{
-					num++;
+					errorCount++;
 				}
 			}
-			// Fails when no step was selected or any error was counted, e.g. -m x alone gives num
-			// 1.
-			if (Options.Order == Options.OrderEnum.None || num != 0)
+			// Fails when no step was selected or any error was counted, e.g. -m x alone gives
+			// errorCount 1.
+			if (Options.Order == Options.OrderEnum.None || errorCount != 0)
 			{
 				return false;
 			}
@@ -248,27 +245,24 @@ namespace Wdkdi
 		/// </summary>
 		private static string GetOldDriverDirectory()
 		{
-			string[] array = new string[4] { "HKEY_LOCAL_MACHINE\\SOFTWARE\\Wow6432Node\\Galrotro\\VMB", "HKEY_LOCAL_MACHINE\\SOFTWARE\\Galrotro\\VMB", "HKEY_LOCAL_MACHINE\\SOFTWARE\\Wow6432Node\\Galrotro\\VMC", "HKEY_LOCAL_MACHINE\\SOFTWARE\\Galrotro\\VMC" };
-			string[] array2 = array;
+			string[] keyNames = new string[4] { "HKEY_LOCAL_MACHINE\\SOFTWARE\\Wow6432Node\\Galrotro\\VMB", "HKEY_LOCAL_MACHINE\\SOFTWARE\\Galrotro\\VMB", "HKEY_LOCAL_MACHINE\\SOFTWARE\\Wow6432Node\\Galrotro\\VMC", "HKEY_LOCAL_MACHINE\\SOFTWARE\\Galrotro\\VMC" };
 			Log.Open(cmdLine);
 			try
 			{
-				string[] array3 = array2;
-				foreach (string text in array3)
+				foreach (string keyName in keyNames)
 				{
 					try
 					{
-						Log.Write("- " + text + ", DriverDirectory");
-						string text2 = (string)Registry.GetValue(text, "DriverDirectory", string.Empty);
-						if (!string.IsNullOrEmpty(text2))
+						Log.Write("- " + keyName + ", DriverDirectory");
+						string driverDirectory = (string)Registry.GetValue(keyName, "DriverDirectory", string.Empty);
+						if (!string.IsNullOrEmpty(driverDirectory))
 						{
-							Log.Write("  = " + text2);
-							return text2;
+							Log.Write("  = " + driverDirectory);
+							return driverDirectory;
 						}
 					}
-					catch (Exception ex2)
+					catch (Exception ex)
 					{
-						Exception ex = ex2;
 						Log.Write(ex.ToString());
 					}
 				}
