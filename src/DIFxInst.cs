@@ -184,7 +184,7 @@ namespace Wdkdi
     {
       // Returns false if the library or one of its four entry points cannot be resolved, or if a
       // call throws. Either way, the entries still in infList were not processed.
-      IntPtr hModule = (IntPtr)0;
+      IntPtr hModule = IntPtr.Zero;
       string dllPath = String.Empty;
 
       // On Win7 and later the DLL from the system directory is tried first. On earlier systems, or
@@ -249,7 +249,7 @@ namespace Wdkdi
         (DIFxApi.DriverPackagePreinstall)Marshal.GetDelegateForFunctionPointer(
         ptrDriverPackagePreinstall, typeof(DIFxApi.DriverPackagePreinstall));
 
-      DIFxApi.DriverPackageUninstall difxDpUnnstall =
+      DIFxApi.DriverPackageUninstall difxDpUninstall =
         (DIFxApi.DriverPackageUninstall)Marshal.GetDelegateForFunctionPointer(
         ptrDriverPackageUninstall, typeof(DIFxApi.DriverPackageUninstall));
 
@@ -270,17 +270,17 @@ namespace Wdkdi
       DateTime start;
       // Only the first INF whose path contains ew_jubusenum.inf (any case) is used, so the
       // workaround runs at most once per run, before any INF is processed.
-      string wildUsbenumpath = null;
+      string busEnumInfPath = null;
       // we have to Fix once: possibly silent or non-silent mode
       foreach (string inf in infList)
       {
         if (inf.ToLower().Contains("ew_jubusenum.inf"))
         {
-          wildUsbenumpath = inf; break;
+          busEnumInfPath = inf; break;
         }
       }
 
-      if (wildUsbenumpath != null)
+      if (busEnumInfPath != null)
       {
         // Install and preinstall both remove and then recreate the parent. Uninstall only removes
         // it, and only when DifxFlags holds DRIVER_PACKAGE_DELETE_FILES.
@@ -288,7 +288,7 @@ namespace Wdkdi
         {
           start = DateTime.Now;
           Log.Write("");
-          Log.Write("Fix for {0}, {1}", wildUsbenumpath, "vdf_enum_vbus");
+          Log.Write("Fix for {0}, {1}", busEnumInfPath, "vdf_enum_vbus");
 
           //remove Parent of USB-Driver in Install mode
           int ret = 0;
@@ -298,12 +298,12 @@ namespace Wdkdi
 
           //create Parent of USB-Driver in Install mode
           bool created = false; bool boolneedReboot = false;
-          int doubledelay = 0;
+          int attempts = 0;
           // Up to 5 attempts with a 2 s pause after each failure, so a run that keeps failing adds
           // about 10 s. The loop ends on the first success.
-          while (!created && (doubledelay++ < 5))
+          while (!created && (attempts++ < 5))
           {
-            created = GalvorioFix.CreateParent(wildUsbenumpath,
+            created = GalvorioFix.CreateParent(busEnumInfPath,
               "vdf_enum_vbus",
               out boolneedReboot);
             if (!created)
@@ -321,7 +321,7 @@ namespace Wdkdi
         {
           start = DateTime.Now;
           Log.Write("");
-          Log.Write("Fix for {0}, {1}", wildUsbenumpath, "vdf_enum_vbus");
+          Log.Write("Fix for {0}, {1}", busEnumInfPath, "vdf_enum_vbus");
 
           //remove Parent of USB-Driver in Uninstall mode
           int ret = 0;
@@ -330,7 +330,7 @@ namespace Wdkdi
           TimeSpan duration = DateTime.Now.Subtract(start);
           Log.Write("    Fix (RemoveParent) Duration={0}", duration);
         } //end
-      } //wildUsbenumpath
+      } //busEnumInfPath
       //--------------------------------------
       //end Galvorio fix
       //--------------------------------------
@@ -403,7 +403,7 @@ namespace Wdkdi
           else if (Options.DifxFunction == 'd' || Options.DifxFunction == 'u')
           { // remove (uninstall) INF
             Log.Write("DriverPackageUninstall ({0}, 0x{1})", inf, Options.DifxFlags.ToString("X"));
-            installResult = difxDpUnnstall(inf, Options.DifxFlags, IntPtr.Zero, out needReboot);
+            installResult = difxDpUninstall(inf, Options.DifxFlags, IntPtr.Zero, out needReboot);
             TimeSpan duration = DateTime.Now.Subtract(start);
             Log.Write("    DriverPackageUninstall returns 0x{0}, NeedReboot={1}, Duration={2}",
               installResult.ToString("X"), needReboot, duration);

@@ -32,8 +32,7 @@ namespace Wdkdi
             string logfilePath = null;
             bool isExtendedPath = false;
             bool okayToDisplayConsole = false;
-            bool okayToShowConsole = false;
-            bool delKey = false;
+            bool isChildProcess = false;
             int parmErrCount = 0;       // non-zero value, display help
             int setCount = 0;
             bool appendLogfile = false;
@@ -55,7 +54,7 @@ namespace Wdkdi
                         appendLogfile = true;
                         break;
                     case 'C':
-                        delKey = true;
+                        isChildProcess = true;
                         setCount--;
                         break;
                     case 'D':
@@ -212,13 +211,13 @@ namespace Wdkdi
 
             // ---------
             // install inf driver packages
-            bool problemDetected = true;
+            bool difxLoaded = true;
 
             // install in own process, except for a child process (-C) with more than one inf file;
             // a child process with one inf file starts no further child for it
-            if (!delKey || infList.Count == 1)
-                problemDetected = InstallInfArray(infList, instOption, ref instResult);
-            if (problemDetected == true && infList.Count != 0 && (!delKey || infList.Count > 1))
+            if (!isChildProcess || infList.Count == 1)
+                difxLoaded = InstallInfArray(infList, instOption, ref instResult);
+            if (difxLoaded == true && infList.Count != 0 && (!isChildProcess || infList.Count > 1))
                 InstallViaChildProcess(infList, instOption, instResult);
 
             // ----
@@ -237,7 +236,7 @@ namespace Wdkdi
             LogClose();
 
             // finally return
-            return (problemDetected ? instResult.successCount : -1);
+            return (difxLoaded ? instResult.successCount : -1);
         }
 
         // -----------
