@@ -87,10 +87,9 @@ namespace Wdkdi
       RegistryKey k;
       try
       {
-        RegistryKey LocalKey = Registry.LocalMachine;
         // If the key does not exist, OpenSubKey returns null. The null k then throws in the block
         // below, which counts it as one GetSubKeyNames error.
-        k = LocalKey.OpenSubKey(regKeyName, true);
+        k = Registry.LocalMachine.OpenSubKey(regKeyName, true);
       }
       catch (Exception ex)
       {
